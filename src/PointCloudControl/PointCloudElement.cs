@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Media.Media3D;
+using IrLibrary.PublicClass;
+using OleInterFace;
+using OleInterFace.Public;
+using OleInterFace.Struct;
+using SharpGL;
+using SharpGL.Enumerations;
+using SharpGL.SceneGraph.Core;
+
+namespace DortaVan.PointCloudControl
+{
+    public class PointCloudElement : SceneElement, IRenderable
+    {
+        #region" 全局变量"
+
+              
+        public int AngleOffset { get; set; } = -90;
+        public Point3D Axis { get; set; } = new Point3D(0,0,1); 
+        public float Zoom { get; set; } = 500;
+        public bool UseGreen { get; set; } = false;
+
+        #endregion
+
+
+        /// <summary>
+        /// 雷达数据全局变量
+        /// </summary>
+        private readonly Queue<CloudFrame> _plistQueue =new Queue<CloudFrame>();
+        private int _pointCount = 0;
+
+        private Dictionary<int, Queue<LpointBase>> _plistbuff = null;
+        private bool dire = false;
+        private uint intensityMax = 255;
+
+        public void AddQueue(CloudFrame data)
+        {
+            // Keeps at most three frames: once three are waiting, the oldest is dropped before the
+            // new one is added.
+            if (this._plistQueue.Count>2)
+            {
+                this._plistQueue.Dequeue();
+            }
+            this._plistQueue.Enqueue(data);
+        }
+
+        public void Clear()
+        {
+            this._plistQueue.Clear();
+            // With no buffer, Render returns early until a new frame is queued.
+            this._plistbuff = null;
+        }
+
+        public bool ShowTestLine { get; set; } = false;
+
+        public float PointSize { get; set; } = 1;
+
+        public float Scale { get; set; } = 1;
+
+        /// <summary>
+        /// 雷达数据
+        /// </summary>
+        public virtual void Render(OpenGL gl, RenderMode renderMode)
+        {
+
+            try
+            {
+                Point3D t_jr;
+                if (_plistQueue.Count > 0)
+                {
+                    // Takes one frame per render call; with an empty queue, the last frame's
+                    // points are drawn again.
+                    var o = _plistQueue.Dequeue();
+                    this._plistbuff = o.PointClouds;
+                    this._pointCount = o.PointCount;
+                    this.intensityMax = o.IntensityMax;
+                    this.dire = o.Direction;
+                }
+                if (this._plistbuff == null) return;
+                if (this._plistbuff.Count == 0) return;
+                
+                // Saved state is restored by the PopAttrib at the end of Render.
+                gl.PushAttrib(OpenGL.GL_CURRENT_BIT | OpenGL.GL_LINE_BIT | OpenGL.GL_DEPTH_BUFFER_BIT | OpenGL.GL_ENABLE_BIT | OpenGL.GL_COLOR_BUFFER_BIT);
+                gl.Disable(OpenGL.GL_LIGHTING);
+                gl.PointSize(this.PointSize);
+
+                if (this.AngleOffset != 0)
+                {
+                    gl.Rotate(AngleOffset, Axis.X, Axis.Y, Axis.Z);
+                }
+
+                // When Direction is false, the cloud is flipped 180 degrees about X, inverting Y
+                // and Z.
+                if (!dire)
+                {
+                    gl.Rotate(180, 1.0f, 0.0f, 0.0f);
+                }
+
+                //点数
+                gl.DrawText(5,10,0,1,0, "Arial",12 ,$"Points:{this._pointCount}");
+
+                t_jr = new Point3D();
+
+                foreach (var idl in this._plistbuff)
+                {
+                    var ch = idl.Key;//通道号
+                    // Only channels listed in Ladar.ShowChList are drawn.
+                    if(!(Ladar.ShowChList.Contains(ch)))continue;
+
+                    // Iterates an array copy, so changes to the queue during drawing do not break
+                    // the enumeration.
+                    foreach (var oneData in idl.Value.ToArray())
+                    {
+                        #region "加载整体点云"
+
+                        gl.Begin(BeginMode.Points);
+
+                        //转换坐标
+                        float _x = oneData.X / Zoom;
+                        // Raw coordinates are divided by Zoom, e.g. 1000 / 500 = 2.0 units.
+                        float _y = oneData.Y / Zoom;
+                        float _z = oneData.Z / Zoom;
+
+                        //选择标记
+                        var sel = Ladar.SelectChList.Contains(ch);
+                        if (sel)
+                        {
+                            gl.Color(Color.Fuchsia.R, Color.Fuchsia.G, Color.Fuchsia.B);
+                        }
+                        else
+                        {
+                            if (!this.UseGreen)
+                            {
+                                int t_cl = 255; 
+                                if (this.intensityMax > 255)
+                                {
+                                    // Intensities up to 12000 map linearly to 0..255, e.g. 6000
+                                    // gives 127; anything higher gives 255.
+                                    t_cl = oneData.Intensity <= 12000 ? (byte) ((float) oneData.Intensity / 12000 * 255) : 255;
+                                }
+                                else
+                                {
+                                    t_cl = (int)oneData.Intensity;
+                                }
+
+                                gl.Color(PColor.R[t_cl], PColor.G[t_cl], PColor.B[t_cl]);
+                            }
+                            else
+                            {
+                                gl.Color(0.0f, 1.0f, 0.0f);
+                            }
+                        }
+
+                        // Invalid points still take a colour but emit no vertex.
+                        if (!(oneData.IsInvalid))
+                        {
+                            gl.Vertex(_x, _y, _z);
+                        }
+
+                        gl.End();
+
+                        if (ShowTestLine)
+                        {
+                            float t_ang = Math.Abs(oneData.Ang - Ladar.T_Ang);
+                            // Keeps the last point, in drawing order, within 12 of Ladar.T_Ang.
+                            if (t_ang < 12)
+                            {
+                                t_jr = new Point3D(_x, _y, _z);
+                            }
+                        }
+
+                        #endregion
+
+                    }
+                }
+
+                // A zero point means no match, so a match exactly at the origin draws no line.
+                if (!t_jr.Equals(new Point3D()) && ShowTestLine)
+                {
+                    gl.Begin(BeginMode.Lines);
+                    gl.LineWidth(2);
+                    gl.Color(1.0f, 1.0f, 0.0f);
+                    gl.Vertex(0,0,0);
+                    gl.Vertex(t_jr.X, t_jr.Y, t_jr.Z);
+                    gl.End();
+                }
+            }
+            catch (Exception exception)
+            {
+                // Errors are logged instead of leaving Render.
+                exception.ToDebug("pointcloud.Render:");
+            }
+
+            gl.End();
+            gl.PopAttrib();
+        }
+
+    }
+}
