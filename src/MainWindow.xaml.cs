@@ -29,7 +29,7 @@ namespace DortaVan
         public MainWindow()
         {
             InitializeComponent();
-            
+            SharpGlView.MouseWheel += SharpGlView_OnMouseWheel;
             Loaded += MainWindow_Loaded;
             Closing += MainWindow_Closing;
         }
