@@ -26,7 +26,7 @@ namespace DortaVan.UseControl
 
         private void FrmNetwork_Loaded(object sender, RoutedEventArgs e)
         {
-            string lidarIp = IrPublicExpand.GetString(config, "IP", "192.168.1.100");
+            string lidarIp = IrPublicExpand.GetString(config, "Ip", "192.168.1.100");
             // The HTTP query may take up to its 3 s timeout, so it runs off the UI thread and only
             // the field updates are marshalled back.
             ThreadPool.QueueUserWorkItem((c) =>
