@@ -145,7 +145,7 @@ namespace DortaVan
                 switch (value)
                 {
                     case "ResetConfig":
-                        DortaVan.Plugin.ResetConfig.FrmResetConfig frmResetConfig = new Plugin.ResetConfig.FrmResetConfig { Owner = this };
+                        DortaVan.Plugin.ResetConfig.FrmManual frmResetConfig = new Plugin.ResetConfig.FrmManual { Owner = this };
                         frmResetConfig.ShowDialog();
                         break;
                     case "LidarUpgrade2D":
