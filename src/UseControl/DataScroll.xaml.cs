@@ -14,9 +14,8 @@ namespace DortaVan.UseControl
             get=> _size;
             set 
             {
-                // The check uses the current size, not the incoming value, so a new size is
-                // accepted whenever the current one still fits in the range Max minus Value.
-                if (_size <= Max - Value)
+                // A new size is accepted only when it fits in the range Max minus Value.
+                if (value <= Max - Value)
                 {
                     _size = value;
                 }
@@ -31,9 +30,9 @@ namespace DortaVan.UseControl
         }
         public void Move()
         {
-            // Width is the size as a fraction of the range, divided by the control width; with a
-            // Width of NaN before layout, the result is NaN.
-            MoveGrid.Width = Size / (Max - Min) / (this.Width * 1d);
+            // Width is the size's share of the range, times the control width; with a Width of NaN
+            // before layout, the result is NaN.
+            MoveGrid.Width = Size / (Max - Min) * (this.Width * 1d);
         }
     }
 }
