@@ -92,7 +92,7 @@ namespace IrLibrary.Common
         public static bool IsIp(string text)
         {
             var parts = (text ?? "").Split('.');
-            return parts.Length == 4 && parts.All(p => p.Length > 0 && p.Length <= 3 && p.All(char.IsDigit) && int.Parse(p) <= 255);
+            return parts.Length == 4 && parts.All(p => p.Length > 0 && p.Length <= 3 && p.All(c => c >= '0' && c <= '9') && int.Parse(p) <= 255);
         }
 
         public static bool IsUshort(string text) =>

@@ -62,8 +62,13 @@ namespace OleInterFace.LadarObj
             try
             {
                 var remote = new IPEndPoint(IPAddress.Any, 0);
+                var deadline = DateTime.UtcNow.AddMilliseconds(timeout);
                 byte[] first;
-                do first = client.Receive(ref remote);
+                do
+                {
+                    if (DateTime.UtcNow > deadline) return false;
+                    first = client.Receive(ref remote);
+                }
                 while (!remote.Address.Equals(ip));
                 client.Client.ReceiveTimeout = 0;
                 Take(first, remote);
