@@ -78,7 +78,10 @@ namespace DortaVan.UseControl
 
                     var rList = new List<int>();
                     var ilist = new List<int>();
-                    foreach (CloudFrame cloudframe in DataQueue)
+                    // The lidar callback adds frames meanwhile, so a copy is taken under the lock.
+                    CloudFrame[] frames;
+                    lock (DataQueue) frames = DataQueue.ToArray();
+                    foreach (CloudFrame cloudframe in frames)
                     {
                         // Only the first point cloud of each frame is sampled.
                         var points = cloudframe.PointClouds[0].ToArray();
@@ -96,10 +99,9 @@ namespace DortaVan.UseControl
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         labAng.Content = $"{OleInterFace.Public.Ladar.T_Ang / 100f:f2}";
-                        // If no point fell in the window, Average throws on the empty list; the
-                        // catch below skips that update and the labels keep their old values.
-                        labDist.Content = $"{rList.Average():f0}";
-                        labIntensity.Content = $"{ilist.Average():f0}";
+                        // If no point fell in the window, the labels show "-" and no old value.
+                        labDist.Content = rList.Count > 0 ? $"{rList.Average():f0}" : "-";
+                        labIntensity.Content = ilist.Count > 0 ? $"{ilist.Average():f0}" : "-";
                     }));
                 }
                 catch (Exception ex)
@@ -118,10 +120,13 @@ namespace DortaVan.UseControl
         {
             try
             {
-                // This runs on the lidar callback thread while Updata enumerates the same queue;
-                // the catch here only logs the result of that overlap.
-                if (DataQueue.Count > maxFrame) DataQueue.Dequeue();
-                DataQueue.Enqueue(cloudframe);
+                // This runs on the lidar callback thread while Updata copies the same queue, so
+                // both take the lock.
+                lock (DataQueue)
+                {
+                    if (DataQueue.Count > maxFrame) DataQueue.Dequeue();
+                    DataQueue.Enqueue(cloudframe);
+                }
             }
             catch (Exception e)
             {
@@ -133,7 +138,7 @@ namespace DortaVan.UseControl
         /// </summary>
         public void ClearQueue()
         {
-            this.DataQueue.Clear();
+            lock (DataQueue) this.DataQueue.Clear();
         }
 
         private void SlidAng_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
