@@ -39,17 +39,21 @@ namespace DortaVan.PointCloudControl
         public void AddQueue(CloudFrame data)
         {
             // Keeps at most three frames: once three are waiting, the oldest is dropped before the
-            // new one is added.
-            if (this._plistQueue.Count>2)
+            // new one is added. This runs on the lidar callback thread while Render dequeues on the
+            // view's thread, so both take the lock.
+            lock (_plistQueue)
             {
-                this._plistQueue.Dequeue();
+                if (this._plistQueue.Count>2)
+                {
+                    this._plistQueue.Dequeue();
+                }
+                this._plistQueue.Enqueue(data);
             }
-            this._plistQueue.Enqueue(data);
         }
 
         public void Clear()
         {
-            this._plistQueue.Clear();
+            lock (_plistQueue) this._plistQueue.Clear();
             // With no buffer, Render returns early until a new frame is queued.
             this._plistbuff = null;
         }
@@ -69,15 +73,18 @@ namespace DortaVan.PointCloudControl
             try
             {
                 Point3D t_jr;
-                if (_plistQueue.Count > 0)
+                lock (_plistQueue)
                 {
-                    // Takes one frame per render call; with an empty queue, the last frame's
-                    // points are drawn again.
-                    var o = _plistQueue.Dequeue();
-                    this._plistbuff = o.PointClouds;
-                    this._pointCount = o.PointCount;
-                    this.intensityMax = o.IntensityMax;
-                    this.dire = o.Direction;
+                    if (_plistQueue.Count > 0)
+                    {
+                        // Takes one frame per render call; with an empty queue, the last frame's
+                        // points are drawn again.
+                        var o = _plistQueue.Dequeue();
+                        this._plistbuff = o.PointClouds;
+                        this._pointCount = o.PointCount;
+                        this.intensityMax = o.IntensityMax;
+                        this.dire = o.Direction;
+                    }
                 }
                 if (this._plistbuff == null) return;
                 if (this._plistbuff.Count == 0) return;
@@ -180,8 +187,8 @@ namespace DortaVan.PointCloudControl
                 // A zero point means no match, so a match exactly at the origin draws no line.
                 if (!t_jr.Equals(new Point3D()) && ShowTestLine)
                 {
-                    gl.Begin(BeginMode.Lines);
                     gl.LineWidth(2);
+                    gl.Begin(BeginMode.Lines);
                     gl.Color(1.0f, 1.0f, 0.0f);
                     gl.Vertex(0,0,0);
                     gl.Vertex(t_jr.X, t_jr.Y, t_jr.Z);
@@ -190,11 +197,12 @@ namespace DortaVan.PointCloudControl
             }
             catch (Exception exception)
             {
-                // Errors are logged instead of leaving Render.
+                // Errors are logged instead of leaving Render; End closes a Begin that the error
+                // may have left open.
                 exception.ToDebug("pointcloud.Render:");
+                gl.End();
             }
 
-            gl.End();
             gl.PopAttrib();
         }
 
