@@ -31,9 +31,20 @@ namespace DortaVan.UseControl
             // the field updates are marshalled back.
             ThreadPool.QueueUserWorkItem((c) =>
             {
-                // The sensor's built-in web service returns its network settings as JSON.
-                string str = IrLibrary.Common.IrCommon.GetStringFromUrl("http://" + lidarIp + "/GetInfo?type=NET", 3);
-                var net = Json.Read<LidarNet>(Encoding.UTF8.GetBytes(str));
+                // The sensor's built-in web service returns its network settings as JSON. An
+                // unreachable sensor or an answer that isn't that JSON is shown in an error box.
+                LidarNet net;
+                try
+                {
+                    string str = IrLibrary.Common.IrCommon.GetStringFromUrl("http://" + lidarIp + "/GetInfo?type=NET", 3);
+                    net = Json.Read<LidarNet>(Encoding.UTF8.GetBytes(str));
+                }
+                catch (Exception ex)
+                {
+                    this.Dispatcher.Invoke(new Action(() =>
+                        MessageBoxEx.Show(this, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error)));
+                    return;
+                }
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
