@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -91,7 +92,7 @@ namespace DortaVan
 
         #region 顶部菜单事件/工具栏
         //保存截图
-        private void SaveScreenshot_OnClick(object sender, RoutedEventArgs e)
+        private async void SaveScreenshot_OnClick(object sender, RoutedEventArgs e)
         {
             SaveFileDialog saveDialog = new SaveFileDialog
             {
@@ -104,11 +105,11 @@ namespace DortaVan
             if (saveDialog.ShowDialog() != true) return;
             if (saveDialog.FileName.IsNullOrEmpty()) return;
 
-            // Runs synchronously on the UI thread; the pause gives the view time to redraw after
-            // the dialog closes so the dialog is not captured in the image.
+            // The pause leaves the UI thread free, so the view redraws after the dialog closes and
+            // the dialog is not captured in the image.
+            await Task.Delay(500);
             Dispatcher.Invoke((Action)delegate
             {
-                Thread.Sleep(500);
                 IrCommon.SaveToImage(SharpGlView, saveDialog.FileName);
             });
         }
