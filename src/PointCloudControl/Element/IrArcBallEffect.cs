@@ -6,8 +6,6 @@ namespace DortaVan.PointCloudControl.Element
 {
     public class IrArcBallEffect: ArcBallEffect
     {
-        private readonly IrArcBall _arcBall;
-
         public IrArcBallEffect(float eyex, float eyey, float eyez, float centerx, float centery, float centerz, float upx, float upy, float upz)
         {
             ArcBall = new IrArcBall(eyex, eyey, eyez, centerx, centery, centerz, upx, upy, upz);
