@@ -33,7 +33,7 @@ namespace DortaVan.PointCloudControl
         private int _pointCount = 0;
 
         private Dictionary<int, Queue<LpointBase>> _plistbuff = null;
-        private bool dire = false;
+        private bool direction = false;
         private uint intensityMax = 255;
 
         public void AddQueue(CloudFrame data)
@@ -72,18 +72,18 @@ namespace DortaVan.PointCloudControl
 
             try
             {
-                Point3D t_jr;
+                Point3D testLineEnd;
                 lock (_plistQueue)
                 {
                     if (_plistQueue.Count > 0)
                     {
                         // Takes one frame per render call; with an empty queue, the last frame's
                         // points are drawn again.
-                        var o = _plistQueue.Dequeue();
-                        this._plistbuff = o.PointClouds;
-                        this._pointCount = o.PointCount;
-                        this.intensityMax = o.IntensityMax;
-                        this.dire = o.Direction;
+                        var frame = _plistQueue.Dequeue();
+                        this._plistbuff = frame.PointClouds;
+                        this._pointCount = frame.PointCount;
+                        this.intensityMax = frame.IntensityMax;
+                        this.direction = frame.Direction;
                     }
                 }
                 if (this._plistbuff == null) return;
@@ -101,7 +101,7 @@ namespace DortaVan.PointCloudControl
 
                 // When Direction is false, the cloud is flipped 180 degrees about X, inverting Y
                 // and Z.
-                if (!dire)
+                if (!direction)
                 {
                     gl.Rotate(180, 1.0f, 0.0f, 0.0f);
                 }
@@ -109,17 +109,17 @@ namespace DortaVan.PointCloudControl
                 //点数
                 gl.DrawText(5,10,0,1,0, "Arial",12 ,$"Points:{this._pointCount}");
 
-                t_jr = new Point3D();
+                testLineEnd = new Point3D();
 
-                foreach (var idl in this._plistbuff)
+                foreach (var channelPoints in this._plistbuff)
                 {
-                    var ch = idl.Key;//通道号
+                    var ch = channelPoints.Key;//通道号
                     // Only channels listed in Ladar.ShowChList are drawn.
                     if(!(Ladar.ShowChList.Contains(ch)))continue;
 
                     // Iterates an array copy, so changes to the queue during drawing do not break
                     // the enumeration.
-                    foreach (var oneData in idl.Value.ToArray())
+                    foreach (var oneData in channelPoints.Value.ToArray())
                     {
                         #region "加载整体点云"
 
@@ -141,19 +141,19 @@ namespace DortaVan.PointCloudControl
                         {
                             if (!this.UseGreen)
                             {
-                                int t_cl = 255; 
+                                int colorIndex = 255; 
                                 if (this.intensityMax > 255)
                                 {
                                     // Intensities up to 12000 map linearly to 0..255, e.g. 6000
                                     // gives 127; anything higher gives 255.
-                                    t_cl = oneData.Intensity <= 12000 ? (byte) ((float) oneData.Intensity / 12000 * 255) : 255;
+                                    colorIndex = oneData.Intensity <= 12000 ? (byte) ((float) oneData.Intensity / 12000 * 255) : 255;
                                 }
                                 else
                                 {
-                                    t_cl = (int)oneData.Intensity;
+                                    colorIndex = (int)oneData.Intensity;
                                 }
 
-                                gl.Color(PColor.R[t_cl], PColor.G[t_cl], PColor.B[t_cl]);
+                                gl.Color(PColor.R[colorIndex], PColor.G[colorIndex], PColor.B[colorIndex]);
                             }
                             else
                             {
@@ -171,11 +171,11 @@ namespace DortaVan.PointCloudControl
 
                         if (ShowTestLine)
                         {
-                            float t_ang = Math.Abs(oneData.Ang - Ladar.T_Ang);
+                            float angleDiff = Math.Abs(oneData.Ang - Ladar.T_Ang);
                             // Keeps the last point, in drawing order, within 12 of Ladar.T_Ang.
-                            if (t_ang < 12)
+                            if (angleDiff < 12)
                             {
-                                t_jr = new Point3D(_x, _y, _z);
+                                testLineEnd = new Point3D(_x, _y, _z);
                             }
                         }
 
@@ -185,13 +185,13 @@ namespace DortaVan.PointCloudControl
                 }
 
                 // A zero point means no match, so a match exactly at the origin draws no line.
-                if (!t_jr.Equals(new Point3D()) && ShowTestLine)
+                if (!testLineEnd.Equals(new Point3D()) && ShowTestLine)
                 {
                     gl.LineWidth(2);
                     gl.Begin(BeginMode.Lines);
                     gl.Color(1.0f, 1.0f, 0.0f);
                     gl.Vertex(0,0,0);
-                    gl.Vertex(t_jr.X, t_jr.Y, t_jr.Z);
+                    gl.Vertex(testLineEnd.X, testLineEnd.Y, testLineEnd.Z);
                     gl.End();
                 }
             }
