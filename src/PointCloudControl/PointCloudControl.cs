@@ -49,9 +49,9 @@ namespace DortaVan.PointCloudControl
                 {
                     foreach (var child in folder.Children.OfType<Folder>())
                     {
-                        foreach (var child1 in child.Children.OfType<GridElement>())
+                        foreach (var grid in child.Children.OfType<GridElement>())
                         {
-                            child1.Show = value;
+                            grid.Show = value;
                         }
                     }
                 }
@@ -71,18 +71,18 @@ namespace DortaVan.PointCloudControl
         {
             InitializeComponent();
 
-            OpenGLInitialized +=new EventHandler(sceneControl1_OpenGLInitialized);
-            this.MouseWheel += new MouseEventHandler(sceneControl1_MouseWheel);
-            this.MouseDown += new MouseEventHandler(sceneControl1_MouseDown);
-            this.MouseMove += new MouseEventHandler(sceneControl1_MouseMove);
-            this.MouseUp += new MouseEventHandler(sceneControl1_MouseUp);
+            OpenGLInitialized +=new EventHandler(PointCloudControl_OpenGLInitialized);
+            this.MouseWheel += new MouseEventHandler(PointCloudControl_MouseWheel);
+            this.MouseDown += new MouseEventHandler(PointCloudControl_MouseDown);
+            this.MouseMove += new MouseEventHandler(PointCloudControl_MouseMove);
+            this.MouseUp += new MouseEventHandler(PointCloudControl_MouseUp);
         }
 
         /// <summary>
         /// Each wheel notch of 120 changes zoom by 0.12; a result below 0.004 is ignored so the
         /// scale stays positive.
         /// </summary>
-        private void sceneControl1_MouseWheel(object sender, MouseEventArgs e)
+        private void PointCloudControl_MouseWheel(object sender, MouseEventArgs e)
         {
             float scale = objectArcBallEffect.ArcBall.Scale + e.Delta
                           * 0.001f;
@@ -95,7 +95,7 @@ namespace DortaVan.PointCloudControl
         /// Both arcballs get the same bounds and start point so the object and the marker rotate
         /// together.
         /// </summary>
-        private void sceneControl1_MouseDown(object sender, MouseEventArgs e)
+        private void PointCloudControl_MouseDown(object sender, MouseEventArgs e)
         {
             objectArcBallEffect.ArcBall.SetBounds(Size.Width, Size.Height);
             objectArcBallEffect.ArcBall.MouseDown(e.X, e.Y);
@@ -120,7 +120,7 @@ namespace DortaVan.PointCloudControl
             axisArcBallEffect.ArcBall.MouseMove(to.X, to.Y);
         }
         Point downPoint;
-        private void sceneControl1_MouseMove(object sender, MouseEventArgs e)
+        private void PointCloudControl_MouseMove(object sender, MouseEventArgs e)
         {
             //鼠标左键旋转
             if (e.Button == MouseButtons.Left && CanArcBall)
@@ -143,7 +143,7 @@ namespace DortaVan.PointCloudControl
             }
         }
 
-        private void sceneControl1_MouseUp(object sender, MouseEventArgs e)
+        private void PointCloudControl_MouseUp(object sender, MouseEventArgs e)
         {
             objectArcBallEffect.ArcBall.MouseUp(e.X, e.Y);
             axisArcBallEffect.ArcBall.MouseUp(e.X, e.Y);
@@ -153,7 +153,7 @@ namespace DortaVan.PointCloudControl
         /// Resets the scene and camera, then builds elements; the arcball effects copy the camera
         /// pose, so the camera must be set first.
         /// </summary>
-        private void sceneControl1_OpenGLInitialized(object sender, EventArgs e)
+        private void PointCloudControl_OpenGLInitialized(object sender, EventArgs e)
         {
             //获得场景控件
             Scene scene = Scene;
@@ -188,7 +188,7 @@ namespace DortaVan.PointCloudControl
             //初始化网格
             InitGridElement(80, 80, IrCommon.ReadInt("zoomType", 0, "", "Main")==0?root:axisroot);
             //初始化点云节点
-            PointCloudElement(root);
+            InitPointCloudElement(root);
             InitFlagElement(axisroot);
         }
 
@@ -210,13 +210,13 @@ namespace DortaVan.PointCloudControl
         /// Replaces the shared Frame folder so it holds the new point cloud; point size comes from
         /// the Main settings with default 1.
         /// </summary>
-        private void PointCloudElement(SceneElement parent)
+        private void InitPointCloudElement(SceneElement parent)
         {
             folder = new Folder() { Name = "Frame" };
             CloudElement = new PointCloudElement(){Name = "MainPointCloud", PointSize = IrCommon.ReadFloat("PointSize", 1, "", "Main")
                                                  };
             folder.AddChild(CloudElement);
-            Material Xmaterial = new Material()
+            Material material = new Material()
             {
                 Emission = System.Drawing.Color.Green,
                 Diffuse = System.Drawing.Color.Green
@@ -224,7 +224,7 @@ namespace DortaVan.PointCloudControl
             // One slice draws a flat shape rather than a round cylinder.
             Cylinder cylinderY1 = new Cylinder() { Name = "Y1", BaseRadius = 1, TopRadius = 0.05, Height = 0.5, Slices = 1 };
             cylinderY1.Transformation.RotateX = -90;
-            cylinderY1.Material = Xmaterial;
+            cylinderY1.Material = material;
             parent.AddChild(cylinderY1);
 
             // The cloud folder is added after the cylinder, so it renders after it.
