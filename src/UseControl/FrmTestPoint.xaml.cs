@@ -45,14 +45,14 @@ namespace DortaVan.UseControl
         private void FrmTestPoint_Loaded(object sender, RoutedEventArgs e)
         {
             // The polling thread is a background thread so it never keeps the process alive.
-            Thread th = new Thread(Updata)
+            Thread thread = new Thread(UpdateData)
             {
                 IsBackground = true
             };
-            th.Start();
+            thread.Start();
         }
 
-        private void Updata()
+        private void UpdateData()
         {
             while (true)
             {
@@ -76,8 +76,8 @@ namespace DortaVan.UseControl
                         continue;
                     }
 
-                    var rList = new List<int>();
-                    var ilist = new List<int>();
+                    var distances = new List<int>();
+                    var intensities = new List<int>();
                     // The lidar callback adds frames meanwhile, so a copy is taken under the lock.
                     CloudFrame[] frames;
                     lock (DataQueue) frames = DataQueue.ToArray();
@@ -91,8 +91,8 @@ namespace DortaVan.UseControl
                             // within 0.12° of the chosen angle.
                             if (Math.Abs(point.Ang - OleInterFace.Public.Ladar.T_Ang) < 12)
                             {
-                                rList.Add(point.R);
-                                ilist.Add((int)point.Intensity);
+                                distances.Add(point.R);
+                                intensities.Add((int)point.Intensity);
                             }
                         }
                     }
@@ -100,8 +100,8 @@ namespace DortaVan.UseControl
                     {
                         labAng.Content = $"{OleInterFace.Public.Ladar.T_Ang / 100f:f2}";
                         // If no point fell in the window, the labels show "-" and no old value.
-                        labDist.Content = rList.Count > 0 ? $"{rList.Average():f0}" : "-";
-                        labIntensity.Content = ilist.Count > 0 ? $"{ilist.Average():f0}" : "-";
+                        labDist.Content = distances.Count > 0 ? $"{distances.Average():f0}" : "-";
+                        labIntensity.Content = intensities.Count > 0 ? $"{intensities.Average():f0}" : "-";
                     }));
                 }
                 catch (Exception ex)
@@ -120,7 +120,7 @@ namespace DortaVan.UseControl
         {
             try
             {
-                // This runs on the lidar callback thread while Updata copies the same queue, so
+                // This runs on the lidar callback thread while UpdateData copies the same queue, so
                 // both take the lock.
                 lock (DataQueue)
                 {
