@@ -36,20 +36,19 @@ namespace DortaVan.UseControl
         /// </summary>
         void NewSensor_Loaded(object sender, RoutedEventArgs e)
         {
-            List<FileInfo> files = null;
-            files = Ladar.GetLocalType();
+            List<FileInfo> files = Ladar.GetLocalType();
             if (files != null)
                 foreach (var fileInfo in files)
                 {
                     // Drops a four-character extension such as ".xml"; a name shorter than four
                     // characters would throw here.
-                    string llx = fileInfo.Name.Substring(0, fileInfo.Name.Length - 4);
-                    LidarList.Items.Add(llx);
+                    string typeName = fileInfo.Name.Substring(0, fileInfo.Name.Length - 4);
+                    LidarList.Items.Add(typeName);
                 }
             LidarList.SelectedItem = IrCommon.ReadString("LastType", "", "", "Main");
         }
 
-        private void UpdataType()
+        private void UpdateType()
         {
             // SelectionChanged also fires when the selection is cleared, so SelectedItem can be
             // null here.
@@ -87,7 +86,7 @@ namespace DortaVan.UseControl
 
         private void LidarList_OnSelected(object sender, RoutedEventArgs e)
         {
-            UpdataType();
+            UpdateType();
         }
 
         /// <summary>
@@ -98,12 +97,12 @@ namespace DortaVan.UseControl
         {
             if (CurrentNode != null)
             {
-                string strip = LidarIp.Text.Trim();
-                if (IrCommon.IsIp(strip))
-                    CurrentNode.SetString("Ip", strip);
-                string strport = HostPort.Text.Trim();
-                if (IrCommon.IsUshort(strport))
-                    CurrentNode.SetString("Port", strport);
+                string ip = LidarIp.Text.Trim();
+                if (IrCommon.IsIp(ip))
+                    CurrentNode.SetString("Ip", ip);
+                string port = HostPort.Text.Trim();
+                if (IrCommon.IsUshort(port))
+                    CurrentNode.SetString("Port", port);
             }
         }
     }
