@@ -62,14 +62,9 @@ namespace DortaVan.UseControl
         /// </summary>
         private void OK_OnClick(object sender, RoutedEventArgs e)
         {
-            object selecteIcon = ImgList.SelectedItem;
-            if (selecteIcon != null)
+            if (ImgList.SelectedItem is Image img)
             {
-                Image img = selecteIcon as Image;
-                if (img != null)
-                {
-                    PColor.UpdateFromFile(img.Tag.ToString());
-                }
+                PColor.UpdateFromFile(img.Tag.ToString());
             }
             this.Close();
         }
