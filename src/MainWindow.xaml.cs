@@ -5,7 +5,6 @@ using LidarHelper;
 using LidarHelper.Calculation;
 using Microsoft.Win32;
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Threading;
@@ -24,7 +23,6 @@ namespace DortaVan
     public partial class MainWindow
     {
         private readonly OleInterFace.Public.LidarFactoryBase ladarFactory = new OleLidarFactory();
-        private readonly Queue<OleInterFace.Struct.LpointBase[]> cacheData = new Queue<OleInterFace.Struct.LpointBase[]>(); //缓存数据
         private string _title = "BRIRIVO Viewer";
         private readonly FrmTestPoint testPoint = new FrmTestPoint();
         public MainWindow()
@@ -76,9 +74,6 @@ namespace DortaVan
                     // The test-point window only collects frames while visible, so its averages
                     // come from frames received after it was shown.
                     if (testPoint?.IsVisible ?? false) testPoint.AddDataQueue(plist);
-                    // Nothing is ever enqueued into cacheData, so this check never dequeues; the
-                    // queue stays empty.
-                    if (cacheData.Count > 2) cacheData.Dequeue();
                     SharpGlView.CloudElement.AddQueue(plist);
                 }
                 catch (Exception ex)
