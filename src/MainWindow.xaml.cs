@@ -153,10 +153,9 @@ namespace DortaVan
             }
         }
 
-        private void OpenSensor(bool isonline)
+        private void OpenSensor(bool isOnline)
         {
-            DortaVan.UseControl.NewSensor sensor = new DortaVan.UseControl.NewSensor(isonline);
-            sensor.IsOnline = isonline;
+            DortaVan.UseControl.NewSensor sensor = new DortaVan.UseControl.NewSensor(isOnline);
             sensor.ShowDialog();
             // An empty type or an unconfirmed selection means the user cancelled the sensor
             // dialog.
@@ -187,8 +186,8 @@ namespace DortaVan
                     {
                         if (ladarFactory != null)
                         {
-                            var erroccode = ladarFactory.ConnAddress(sensor.CurrentNode);
-                            if (erroccode == OleInterFace.Public.ErrCode.正常)
+                            var errCode = ladarFactory.ConnAddress(sensor.CurrentNode);
+                            if (errCode == OleInterFace.Public.ErrCode.正常)
                             {
                                 this.Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() =>
                                 {
@@ -203,7 +202,7 @@ namespace DortaVan
                             {
                                 this.Dispatcher.Invoke(new System.Windows.Forms.MethodInvoker(() =>
                                 {
-                                    MessageBox.Show(LidarCalc.ReadErrCode(erroccode), erroccode.ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
+                                    MessageBox.Show(LidarCalc.ReadErrCode(errCode), errCode.ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
                                 }));
                             }
                         }
