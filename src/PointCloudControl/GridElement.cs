@@ -69,14 +69,11 @@ namespace DortaVan.PointCloudControl
                gl.Vertex(x, y, z);
                for (int i = 0; i < width; i += 2)
                {
-                   // Can never be true given the loop condition.
-                   if (i >= width) break;
                    gl.Vertex(x + i, y, z);
                    gl.Vertex(x + i, y + length, z);
                }
                for (int i = 0; i < length; i += 2)
                {
-                   if (i >= length) break;
                    gl.Vertex(x, y + i, z);
                    gl.Vertex(x + width, y + i, z);
                }
