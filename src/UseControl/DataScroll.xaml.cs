@@ -32,7 +32,7 @@ namespace DortaVan.UseControl
         {
             // Width is the size's share of the range, times the control width; with a Width of NaN
             // before layout, the result is NaN.
-            MoveGrid.Width = Size / (Max - Min) * (this.Width * 1d);
+            MoveGrid.Width = Size / (Max - Min) * this.Width;
         }
     }
 }
